@@ -1,0 +1,8 @@
+namespace AutoMate.Plugins.VmWare.Runtime.Libraries.Core
+{
+    public enum VMWareVirtualMachineCloneType
+    {
+        Full,
+        Linked
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+
+using AutoMate.Plugins;
+using AutoMate.Plugins.Runtime;
+using AutoMate.Resources.Plugins.VmWare;
+
+namespace AutoMate.Plugins.VmWare.Runtime.Activities.GuestOSOps
+{
+    [ActivityRuntime(Executes = typeof(VmWare.Activities.GuestOSOps.DeleteDirActivity))]
+    public class DeleteDirRuntime : GuestOSRuntime
+    {
+        protected override void ExecuteStep(ExecuteArgs args)
+        {
+            VerifyInstallation();
+
+            var binder = args.Binder as Binders.GuestOperations.DeleteDirBinder;
+
+            var vm = this.GetClient(binder);
+
+            var path = binder.RGuestDirectory;
+            var timeout = int.Parse(binder.Timeout);
+
+            this.Progress = 50;
+            this.Log(R.DeletingDir_f, path);
+            try
+            {
+                vm.DeleteDirectoryFromGuest(path, timeout);
+            }
+            catch (Exception ex)
+            {
+                throw new ActivityException(E._49002, R.ErrorVmWareFailed_f, ex.Message);
+            }
+            finally
+            {
+                if (IsCustomConnection(binder))
+                    vm.Disconnect();
+            }
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using AutoMate.Plugins;
+using AutoMate.Plugins.Runtime;
+using AutoMate.Plugins.VmWare;
+using AutoMate.Plugins.VmWare.Activities.VMOps;
+using AutoMate.Plugins.VmWare.Binders;
+using AutoMate.Plugins.VmWare.Runtime.Libraries;
+using AutoMate.Resources.Plugins.VmWare;
+using System;
+
+namespace AutoMate.Plugins.VmWare.Runtime.Activities.VMOps
+{
+	[ActivityRuntime(Executes=typeof(UnregisterActivity))]
+	public class UnregisterRuntime : VmWareRuntime
+	{
+		protected override void ExecuteStep(ExecuteArgs args)
+		{
+			this.VerifyInstallation();
+			UnregisterBinder binder = args.Binder as UnregisterBinder;
+			VMwareClient vmWareClient = base.GetVmWareClient(binder);
+			string rVmPath = binder.RVmPath;
+			int timeout = int.Parse(binder.Timeout);
+			base.Progress = 50;
+			base.Log(R.UnregisteringVm_f, rVmPath);
+			try
+			{
+				vmWareClient.UnregisterVM(rVmPath, timeout);
+			}
+			catch (Exception ex)
+			{
+				throw new ActivityException(VmWare.E.AutomationFailure, R.ErrorVmWareFailed_f, new object[]
+				{
+					ex.Message
+				});
+			}
+			finally
+			{
+				if (base.IsCustomConnection(binder))
+				{
+					vmWareClient.Disconnect();
+				}
+			}
+		}
+	}
+}
