@@ -5,6 +5,7 @@ using AutoMate.Plugins.VmWare.Runtime.Libraries;
 using AutoMate.Plugins.VmWare.Binders.GuestOperations;
 using AutoMate.Plugins.Runtime;
 using AutoMate.Plugins;
+using AutoMate.Plugins.Types;
 
 namespace AutoMate.Plugins.VmWare.Runtime.Activities.GuestOSOps
 {

@@ -1,5 +1,4 @@
 using AutoMate.Plugins.Runtime;
-using AutoMate.Vixcom_Lib.Interfaces;
 using System;
 using System.Runtime.InteropServices;
 

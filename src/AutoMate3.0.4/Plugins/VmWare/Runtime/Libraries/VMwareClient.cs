@@ -29,7 +29,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
             {
                 VirtualHost.ConnectToVMWareWorkstation(timeout);
             }
-            else if (serviceType == HostType.VIServer)
+            else if (serviceType == HostType.VIServer || serviceType == HostType.VCenter)
             {
                 VirtualHost.ConnectToVMWareVIServer(host, userName, password, timeout);
             }
