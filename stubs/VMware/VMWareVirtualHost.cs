@@ -81,7 +81,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries.Core
         private IEnumerable<VMWareVirtualMachine> VirtualMachines(Func<VMWareVirtualMachine, bool> which)
         {
             CheckConnected();
-            return Machines.Values.Where(which).OrderBy(vm => vm.PathName).ToList();
+            return Machines.Values.Where(vm => File.Exists(vm.PathName) && which(vm)).OrderBy(vm => vm.PathName).ToList();
         }
 
         private void CheckConnected()

@@ -3,6 +3,10 @@ using System.IO;
 using System.Linq;
 using AutoMate.Plugins.Runtime;
 using AutoMate.Plugins.VmWare.Binders;
+using Xunit;
+
+// The VMs' state, the guest's environment and its processes are the whole process's: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace AutoMate.Plugins.VmWare.Tests
 {
