@@ -273,7 +273,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries.Core
         public List<string> ListDirectoryInGuest(string pathName, bool recurse, int timeout)
         {
             RequireLogin();
-            return Directory.GetFileSystemEntries(pathName, "*", recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).OrderBy(p => p).ToList();
+            return Directory.GetFileSystemEntries(pathName, "*", recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly).OrderBy(p => p, StringComparer.Ordinal).ToList();
         }
 
         public Dictionary<long, Process> GuestProcesses

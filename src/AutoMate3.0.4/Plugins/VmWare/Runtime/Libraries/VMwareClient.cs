@@ -757,7 +757,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
                     bool bTmp = true;
                     foreach (string item in strTmp)
                     {
-                        System.Text.RegularExpressions.Regex objMatchTmp = GetRegex(item, filterConstruct.MatchCase);
+                        System.Text.RegularExpressions.Regex objMatchTmp = GetRegex(Wildcard.WildcardToRegex(item), filterConstruct.MatchCase);
                         bTmp = bTmp && !objMatchTmp.IsMatch(strToCheck);
                         
                     }
@@ -788,7 +788,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
                     bool bTmp = false;
                     foreach (string item in strTmp)
                     {
-                        System.Text.RegularExpressions.Regex objMatchTmp = GetRegex(item, filterConstruct.MatchCase);
+                        System.Text.RegularExpressions.Regex objMatchTmp = GetRegex(Wildcard.WildcardToRegex(item), filterConstruct.MatchCase);
                         bTmp = bTmp || objMatchTmp.IsMatch(strToCheck);
                         
                     }
@@ -808,9 +808,9 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
             System.Text.RegularExpressions.Regex retRegex = null;
 
             if (matchCase)
-                retRegex = new System.Text.RegularExpressions.Regex(Wildcard.WildcardToRegex(pattern));
+                retRegex = new System.Text.RegularExpressions.Regex(pattern);
             else
-                retRegex = new System.Text.RegularExpressions.Regex(Wildcard.WildcardToRegex(pattern), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                retRegex = new System.Text.RegularExpressions.Regex(pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
             return retRegex;
         }
