@@ -12,12 +12,7 @@ namespace AutoMate.Plugins
     public class ActivityException : Exception
     {
         public ActivityException(Enum code, string format, params object[] args)
-            : base(args.Length == 0 ? format : string.Format(format, args))
-        {
-            Code = code;
-        }
-
-        public Enum Code { get; private set; }
+            : base(args.Length == 0 ? format : string.Format(format, args)) { }
     }
 
     public class MissingRequiredParameterException : Exception

@@ -81,7 +81,6 @@ namespace AutoMate.Plugins.Runtime
         internal void Execute(ExecuteArgs args)
         {
             ExecuteStep(args);
-            Progress = 100;
         }
 
         protected virtual void ExecuteStep(ExecuteArgs args)

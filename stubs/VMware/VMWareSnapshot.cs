@@ -29,7 +29,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries.Core
 
         public bool IsReplayable { get { return false; } }
 
-        public VMWareSnapshot Parent { get; private set; }
+        internal VMWareSnapshot Parent { get; private set; }
 
         public List<VMWareSnapshot> ChildSnapshots { get; private set; }
 
