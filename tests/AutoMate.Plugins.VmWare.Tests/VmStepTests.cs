@@ -164,6 +164,8 @@ namespace AutoMate.Plugins.VmWare.Tests
             Run<CreateSnapshotActivity>(new CreateSnapshotBinder { RVmPath = vm, RSnapshotName = "b" });
             Run<DeleteSnapshotActivity>(new DeleteSnapshotBinder { RVmPath = vm, RSnapshotName = "a" });
             Assert.Equal(new[] { "b" }, Snapshots("Path"));
+            var unknown = Assert.Throws<ActivityException>(() => Run<DeleteSnapshotActivity>(new DeleteSnapshotBinder { RVmPath = vm, RSnapshotName = "a" }));
+            Assert.Contains("snapshot a does not exist", unknown.Message);
         }
 
         [Fact]
@@ -175,6 +177,8 @@ namespace AutoMate.Plugins.VmWare.Tests
             Run<RevertToSnapshotActivity>(new RevertToSnapshotBinder { RVmPath = vm, RSnapshotName = "off" });
             Assert.Equal(Off, Power());
             Run<RevertToSnapshotActivity>(new RevertToSnapshotBinder { RVmPath = vm, RSnapshotName = "on" });
+            Assert.Equal(On, Power());
+            Assert.Throws<ActivityException>(() => Run<RevertToSnapshotActivity>(new RevertToSnapshotBinder { RVmPath = vm, RSnapshotName = "none" }));
             Assert.Equal(On, Power());
         }
 

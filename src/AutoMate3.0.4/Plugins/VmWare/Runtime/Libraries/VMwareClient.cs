@@ -272,6 +272,10 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
             {
                 objNamedSnapshot.RemoveSnapshot(timeout);
             }
+            else
+            {
+                throw new ArgumentException("The snapshot " + snapName + " does not exist in " + fileName + ".");
+            }
         }
 
         public void RevertToSnapshot(string fileName, string snapName, int openTimeout, int timeout)
@@ -289,6 +293,10 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
             if (objNamedSnapshot != null)
             {
                 objNamedSnapshot.RevertToSnapshot(timeout);
+            }
+            else
+            {
+                throw new ArgumentException("The snapshot " + snapName + " does not exist in " + fileName + ".");
             }
         }
 
