@@ -366,6 +366,10 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.GuestOSOps
                     info = client.GetFileInfoInGuest(guestFile, timeout);
                 }, this);
             }
+            catch (AmAbortException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 throw new ActivityException(VmWare.E.ErrorExecutingOperation,R.ErrorVmWareFailed_f,ex.Message);
