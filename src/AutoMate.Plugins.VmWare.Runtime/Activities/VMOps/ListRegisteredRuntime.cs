@@ -8,7 +8,6 @@ using AutoMate.Plugins.VmWare.Runtime.Libraries;
 using AutoMate.Resources.Plugins.VmWare;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace AutoMate.Plugins.VmWare.Runtime.Activities.VMOps
 {
@@ -30,10 +29,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.VMOps
 			}
 			catch (Exception ex)
 			{
-				throw new ActivityException(VmWare.E.AutomationFailure, R.ErrorVmWareFailed_f, new object[]
-				{
-					ex.Message
-				});
+				throw new ActivityException(VmWare.E.AutomationFailure, R.ErrorVmWareFailed_f, ex.Message);
 			}
 			finally
 			{
@@ -44,12 +40,11 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.VMOps
 			}
 			base.Progress = 60;
 			DataSet ds = new DataSet("CPUCount", "IsPaused", "IsRecording", "IsReplaying", "IsRunning", "IsSuspended", "MemorySize", "PathName", "PowerState");
-			allRegisteredVMs.ToList<VirtualMachine>().ForEach(delegate(VirtualMachine vm)
+			allRegisteredVMs.ForEach(delegate(VirtualMachine vm)
 			{
 				base.Muffle(delegate
 				{
-					ds.Rows.Add(ds.CreateRow(new object[]
-					{
+					ds.Rows.Add(ds.CreateRow(
 						vm.CPUCount,
 						vm.IsPaused,
 						vm.IsRecording,
@@ -58,8 +53,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.VMOps
 						vm.IsSuspended,
 						vm.MemorySize,
 						vm.PathName,
-						vm.PowerState
-					}));
+						vm.PowerState));
 				});
 			});
 			this.CreateDataset(rResultDataset, ds);

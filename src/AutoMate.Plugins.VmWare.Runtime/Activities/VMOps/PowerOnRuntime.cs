@@ -29,10 +29,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.VMOps
 			}
 			catch (Exception ex)
 			{
-				throw new ActivityException(VmWare.E.AutomationFailure, R.ErrorVmWareFailed_f, new object[]
-				{
-					ex.Message
-				});
+				throw new ActivityException(VmWare.E.AutomationFailure, R.ErrorVmWareFailed_f, ex.Message);
 			}
 			finally
 			{
