@@ -595,9 +595,9 @@ namespace AutoMate.Plugins.VmWare.Runtime.Libraries
 
             Dictionary<long, VMWareVirtualMachine.Process> runningProcs = VirtualPC.GuestProcesses;
 
-            foreach (KeyValuePair<long, VMWareVirtualMachine.Process> porcessEntry in runningProcs)
+            foreach (KeyValuePair<long, VMWareVirtualMachine.Process> processEntry in runningProcs)
             {                
-                VMProcess item = GetVMProcess(porcessEntry.Value);
+                VMProcess item = GetVMProcess(processEntry.Value);
 
                 processes.Add(item);
             }

@@ -23,7 +23,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.GuestOSOps
             var resds = binder.ResultDataset;
 
             var name = binder.RProgramName;
-            var args2 = binder.Arguments;
+            var arguments = binder.Arguments;
 
             this.Progress = 30;
             this.Log(R.RunningProgram_f, name);
@@ -31,7 +31,7 @@ namespace AutoMate.Plugins.VmWare.Runtime.Activities.GuestOSOps
             try
             {
                 ThreadExecution.Execute(() => {
-                    proc = vm.RunProgramInGuest(name, args2, returnImmediately, activate, timeout);
+                    proc = vm.RunProgramInGuest(name, arguments, returnImmediately, activate, timeout);
                 }, this);
             }
             catch (AmAbortException)
